@@ -248,9 +248,9 @@ public class SoundIndicator : SceneObject
         //Probability to play
         if (playProbability != 1)
         {
-            // Random.Range with ints excludes the maximum, so the chance is 1 in
-            // playProbability-1; a value of 2 plays every time.
-            if (Random.Range(1, playProbability) != 1) return;
+            // Random.Range with ints excludes the maximum, so 1 to playProbability gives a chance
+            // of 1 in playProbability.
+            if (Random.Range(1, playProbability + 1) != 1) return;
         }
 
         //Whenever there's no Notificator

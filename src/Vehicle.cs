@@ -939,14 +939,14 @@ public class Vehicle : SceneObject
     }
 
     /// <summary>
-    /// A delayed start plays the sound immediately and again after 0.1 to 2 seconds, because this
-    /// method doesn't return after starting the coroutine.
+    /// A delayed start plays the sound once, after 0.1 to 2 seconds.
     /// </summary>
     protected void DoStartEngineSound(bool startWithSomeDelay)
     {
         if (startWithSomeDelay)
         {
             StartCoroutine(DoStartEngineSoundWithSomeDelay());
+            return;
         }
         engineStartAudio.clip = engineStartClip;
         engineStartAudio.loop = false;
@@ -1028,14 +1028,14 @@ public class Vehicle : SceneObject
     }
     /// <summary>
     /// lapDone starts at -1, so the first crossing of the line only starts lap 0. Best lap is
-    /// recorded when lapDone &gt; -1, which is true after every increment. The race ends once
-    /// lapDone reaches the race's lap count.
+    /// recorded once a full lap is done, when lapDone &gt; 0. The race ends once lapDone reaches
+    /// the race's lap count.
     /// </summary>
     public void LapDone()
     {
         lapDone++;
         trackIndex = 0;
-        if (lapDone > 0 - 1)
+        if (lapDone > 0)
         {
             if (curLapTime < bestLapTime || bestLapTime == 0)
             {
