@@ -775,7 +775,11 @@ public class Vehicle : SceneObject
         if (myFollowerDistance < (isControlledByPlayer ? 10f : 10f))
             trackSplineFollower.Speed = maxSpeed * 2;
         else if (farFromTrackSplineFollower = myFollowerDistance > (isControlledByPlayer ? 20f : 20f))
+        {
+            // This far from its follower the vehicle has left the track.
             trackSplineFollower.Speed = 0;
+            VehicleOutOfTrack();
+        }
         else
             trackSplineFollower.Speed = currentSpeed;
     }
