@@ -193,8 +193,10 @@ public static class Scenes
     {
         var root = Node("Selectors", null, true);
         var garage = Menu("Garage", root.transform);
-        var free = Menu("FreeRace", root.transform, false);
-        var freeSelector = free.gameObject.Add<FreeRaceSelector>();
+        // The race choice announces its first track before its menu selects a button.
+        var freeObject = Node("FreeRace", root.transform, true).Inactive();
+        var freeSelector = freeObject.Add<FreeRaceSelector>();
+        var free = freeObject.Add<AccessibleMenu>();
         var selector = garage.gameObject.Add<VehicleSelector>("freeRaceSelector", freeSelector);
 
         Button(garage, "PRECEDENTE", "precedente", () => selector.SwitchVehicle(true));
