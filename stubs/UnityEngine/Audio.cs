@@ -79,8 +79,5 @@ namespace UnityEngine.Audio
         public void TransitionTo(float timeToReach) => audioMixer.currentSnapshot = this;
     }
 
-    public sealed class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer;
-    }
+    public sealed class AudioMixerGroup : Object { }
 }

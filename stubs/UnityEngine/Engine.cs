@@ -11,7 +11,6 @@ namespace UnityEngine
     internal sealed class SceneData
     {
         internal string name;
-        internal int buildIndex;
         internal Action build;
         internal bool loaded = true, built, single, unloadRequested;
     }
@@ -332,7 +331,7 @@ namespace UnityEngine
                 Debug.LogError("Scene with build index " + index + " couldn't be loaded because it is not in the build settings");
                 return;
             }
-            var scene = new SceneData { name = buildScenes[index].name, buildIndex = index, build = buildScenes[index].build, single = single };
+            var scene = new SceneData { name = buildScenes[index].name, build = buildScenes[index].build, single = single };
             loadedScenes.Add(scene);
             pendingBuilds.Add(scene);
         }

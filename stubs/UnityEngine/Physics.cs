@@ -43,14 +43,12 @@ namespace UnityEngine
     public sealed class Collision
     {
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -130,7 +128,7 @@ namespace UnityEngine
                 if (miss || near > far || near < 0 || near > best) continue;
                 best = near;
                 hit = true;
-                hitInfo = new RaycastHit { collider = collider, point = origin + direction * near, distance = near };
+                hitInfo = new RaycastHit { collider = collider, point = origin + direction * near };
             }
             return hit;
         }

@@ -87,8 +87,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; internal set; }
         [NonSerialized] GameObject selected;
 
-        public GameObject currentSelectedGameObject => selected;
-
         // Selecting the object already selected does nothing.
         public void SetSelectedGameObject(GameObject selection)
         {
