@@ -113,7 +113,8 @@ public static class Scenes
         var careerButton = Button(main, "CARRIERA", "carriera", null, "menuToSwitchWhenClicked", career);
         Button(main, "GARA LIBERA", "garalibera", null, "menuToSwitchWhenClicked", freeRace);
         Button(main, "IMPOSTAZIONI", "impostazioni", null, "menuToSwitchWhenClicked", settings);
-        Button(main, "CREDITI", "crediti", () => main.LoadNewSceneUnloadingThis("Credits"));
+        // Loaded over the menu, as the scene to unload is not always the active one; credits end in a single load.
+        Button(main, "CREDITI", "crediti", () => main.LoadNewScene("Credits"), "objectsToDeactivateWhenClick", new[] { main.gameObject });
         Button(main, "GARA VELOCE AUTO", "garaveloceauto", gameMenus.TEMP_PlayCar);
         Button(main, "GARA VELOCE MOTO", "garavelocemoto", gameMenus.TEMP_PlayBike);
         Button(main, "ESCI", "esci", mainMenu.Exit, "clipToOverrideWhenSelected", Clip("esci_suono"));

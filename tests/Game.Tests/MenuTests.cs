@@ -250,7 +250,7 @@ public class MenuTests : Play
         Boot();
         Choose("CREDITI", 1);
         Assert.True(Loaded("Credits"));
-        Assert.False(Loaded("MainMenu"));
+        Assert.Null(GameObject.Find("MainPanel"));
         Assert.Equal("crediti_inizio", Clips.Last());
         Assert.Equal("MODELLI: AUTO", Text("Title"));
 
