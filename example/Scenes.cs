@@ -56,9 +56,6 @@ public static class Scenes
         Scene("Credits", Credits);
     }
 
-    static AudioClip OnClip => Clip("on", 0.5f);
-    static AudioClip OffClip => Clip("off", 0.5f);
-
     static void Intro()
     {
         var camera = Node("IntroCamera");
@@ -185,8 +182,8 @@ public static class Scenes
         EngineHost.Set(gameMenus, "pauseObject", pause);
         EngineHost.Set(gameMenus, "audioMixer", mixer);
         EngineHost.Set(gameMenus, "snaps", snapshots);
-        EngineHost.Set(gameMenus, "onClip", OnClip);
-        EngineHost.Set(gameMenus, "offClip", OffClip);
+        EngineHost.Set(gameMenus, "onClip", Clip("on", 0.5f));
+        EngineHost.Set(gameMenus, "offClip", Clip("off", 0.5f));
         for (int i = 0; i < fields.Length; i += 2) EngineHost.Set(gameMenus, (string)fields[i], fields[i + 1]);
     }
 
