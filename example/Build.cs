@@ -32,9 +32,11 @@ public static class Build
     }
 
     /// <summary>Adds a component and sets its serialized fields from name, value pairs.</summary>
-    public static T Add<T>(this GameObject go, params object[] fields) where T : Component
+    public static T Add<T>(this GameObject go, params object[] fields) where T : Component => go.AddComponent<T>().With(fields);
+
+    /// <summary>Sets serialized fields from name, value pairs.</summary>
+    public static T With<T>(this T component, params object[] fields) where T : Component
     {
-        var component = go.AddComponent<T>();
         for (int i = 0; i < fields.Length; i += 2) EngineHost.Set(component, (string)fields[i], fields[i + 1]);
         return component;
     }

@@ -161,14 +161,9 @@ public static class Scenes
             "useSkipOption", true, "objToActivateWhenSkip", settings.gameObject);
 
         Text LabelOf(AccessibleElement element) => element.GetComponentInChildren<Text>(true);
-        EngineHost.Set(mainMenu, "audiogameBtnText", LabelOf(audiogame));
-        EngineHost.Set(mainMenu, "deafModeBtnText", LabelOf(deaf));
-        EngineHost.Set(mainMenu, "dislexicModeBtnText", LabelOf(dyslexia));
-        EngineHost.Set(mainMenu, "careerButton", careerButton);
-        EngineHost.Set(mainMenu, "carchampButton", carChampionship);
-        EngineHost.Set(mainMenu, "bikechampButton", bikeChampionship);
-        EngineHost.Set(mainMenu, "carFinishedPanel", carFinished);
-        EngineHost.Set(mainMenu, "bikeFinishedPanel", bikeFinished);
+        mainMenu.With("audiogameBtnText", LabelOf(audiogame), "deafModeBtnText", LabelOf(deaf), "dislexicModeBtnText", LabelOf(dyslexia),
+            "careerButton", careerButton, "carchampButton", carChampionship, "bikechampButton", bikeChampionship,
+            "carFinishedPanel", carFinished, "bikeFinishedPanel", bikeFinished);
         WireGameMenus(gameMenus, null, "AudiogameModeText", LabelOf(audiogame), "DeafModeText", LabelOf(deaf),
             "DislexicSupportText", LabelOf(dyslexia), "AudioText", LabelOf(audio), "MusicText", LabelOf(music), "tempTutRef", tmpIntro);
         root.Add<TmpNextRace>("carChamp", carChampionship, "bikeChamp", bikeChampionship);
@@ -176,15 +171,11 @@ public static class Scenes
 
     static void WireGameMenus(GameMenus gameMenus, GameObject pause, params object[] fields)
     {
-        EngineHost.Set(gameMenus, "championships", new[] { "CarChampionship", "BikeChampionship" }.Select(n => Resources.Load<Championship>("Championships/" + n)).ToArray());
-        EngineHost.Set(gameMenus, "vehicleSelections", new[] { "CarGarage", "BikeGarage" }.Select(n => Resources.Load<VehicleSelection>("VehicleSelections/" + n)).ToArray());
-        EngineHost.Set(gameMenus, "freeRaceSelections", new[] { "CarFreeRaces", "BikeFreeRaces" }.Select(n => Resources.Load<FreeRaceSelection>("FreeRaceSelections/" + n)).ToArray());
-        EngineHost.Set(gameMenus, "pauseObject", pause);
-        EngineHost.Set(gameMenus, "audioMixer", mixer);
-        EngineHost.Set(gameMenus, "snaps", snapshots);
-        EngineHost.Set(gameMenus, "onClip", Clip("on", 0.5f));
-        EngineHost.Set(gameMenus, "offClip", Clip("off", 0.5f));
-        for (int i = 0; i < fields.Length; i += 2) EngineHost.Set(gameMenus, (string)fields[i], fields[i + 1]);
+        gameMenus.With(
+            "championships", new[] { "CarChampionship", "BikeChampionship" }.Select(n => Resources.Load<Championship>("Championships/" + n)).ToArray(),
+            "vehicleSelections", new[] { "CarGarage", "BikeGarage" }.Select(n => Resources.Load<VehicleSelection>("VehicleSelections/" + n)).ToArray(),
+            "freeRaceSelections", new[] { "CarFreeRaces", "BikeFreeRaces" }.Select(n => Resources.Load<FreeRaceSelection>("FreeRaceSelections/" + n)).ToArray(),
+            "pauseObject", pause, "audioMixer", mixer, "snaps", snapshots, "onClip", Clip("on", 0.5f), "offClip", Clip("off", 0.5f)).With(fields);
     }
 
     static void Selectors()
@@ -205,16 +196,15 @@ public static class Scenes
         var stats = new[] { "yourCredits", "curVehicleName", "curVehicleCost", "curVehicleLevel", "curVehicleSpeed",
             "curVehicleAcceleration", "curVehicleManuvrability", "curVehicleBrake" };
         foreach (var stat in stats) EngineHost.Set(selector, stat, Label(stat, garage.transform));
-        EngineHost.Set(selector, "vehicleShowPoint", Node("ShowPoint").Place(new Vector3(0, 0, 10), 180).transform);
-        EngineHost.Set(selector, "buyButton", buy.ButtonToSelect);
-        EngineHost.Set(selector, "lowCreditsAudio", Sound("LowCredits", garage.transform, "crediti_insufficienti"));
+        selector.With("vehicleShowPoint", Node("ShowPoint").Place(new Vector3(0, 0, 10), 180).transform, "buyButton", buy.ButtonToSelect,
+            "lowCreditsAudio", Sound("LowCredits", garage.transform, "crediti_insufficienti"));
 
         Button(free, "PRECEDENTE", "precedente", () => freeSelector.SwitchFreeRace(true));
         Button(free, "SUCCESSIVO", "successivo", () => freeSelector.SwitchFreeRace(false));
         Button(free, "FATTO", "fatto", freeSelector.Done);
         Button(free, "INDIETRO", "indietro", freeSelector.Back,
             "objectsToActivateWhenClick", new[] { garage.gameObject }, "objectsToDeactivateWhenClick", new[] { free.gameObject });
-        EngineHost.Set(freeSelector, "trackImagePreview", Node("Preview", free.transform, true).Add<Image>());
+        freeSelector.With("trackImagePreview", Node("Preview", free.transform, true).Add<Image>());
     }
 
     /// <summary>
@@ -285,8 +275,7 @@ public static class Scenes
         Transform Panel(string name) => Node(name, results.transform, true).transform;
         Transform raceRewards = Panel("RaceRewards"), champRewards = Panel("ChampionshipRewards");
         Transform champFinished = Panel("ChampionshipFinished"), gameFinished = Panel("GameFinished");
-        var resultsFields = new object[]
-        {
+        finished.With(
             "stdPanel", menu.gameObject,
             "continueChampionshipButton", Button(menu, "CONTINUA", "continua", finished.ContinueChampionship).gameObject,
             "restartRaceButton", Button(menu, "RICOMINCIA", "ricomincia", gameMenus.Restart).gameObject,
@@ -301,10 +290,8 @@ public static class Scenes
             "finishedChampResultText", Label("Result", champFinished), "finishedGameResultText", Label("Result", gameFinished),
             "championshipWinAudio", Sound("ChampionshipWin", results.transform, "campionato_vinto"),
             "championshipLoseAudio", Sound("ChampionshipLose", results.transform, "campionato_perso"),
-            "gameWinAudio", Sound("GameWin", results.transform, "gioco_vinto"), "gameLoseAudio", Sound("GameLose", results.transform, "gioco_perso"),
-        };
-        for (int i = 0; i < resultsFields.Length; i += 2) EngineHost.Set(finished, (string)resultsFields[i], resultsFields[i + 1]);
-        EngineHost.Set(raceManager, "raceFinishedPanel", finished);
+            "gameWinAudio", Sound("GameWin", results.transform, "gioco_vinto"), "gameLoseAudio", Sound("GameLose", results.transform, "gioco_perso"));
+        raceManager.With("raceFinishedPanel", finished);
 
         var dayNight = Node("DayNight");
         dayNight.Add<DayNightCycle>("dayLength", 120);
