@@ -406,11 +406,12 @@ public class Notificator : SceneObject
     }
 
     /// <summary>
-    /// Allows forcing again after delayBtw2forcedNotifications seconds (0.2 by default).
+    /// Allows forcing again after delayBtw2forcedNotifications seconds (0.2 by default) of real
+    /// time, so the guard lifts while the game is paused too.
     /// </summary>
     IEnumerator DelayBtw2ForcedNotifications()
     {
-        yield return new WaitForSeconds(delayBtw2forcedNotifications);
+        yield return new WaitForSecondsRealtime(delayBtw2forcedNotifications);
         canForce = true;
     }
     #endregion

@@ -187,7 +187,8 @@ namespace UnityEngine
             return coroutine;
         }
 
-        // Runs the routine to its next yield; null waits a frame, WaitForSeconds waits scaled time.
+        // Runs the routine to its next yield; null waits a frame, WaitForSeconds waits scaled time,
+        // WaitForSecondsRealtime the frames' real time whatever the time scale.
         static void Advance(Coroutine c)
         {
             bool more;
@@ -199,17 +200,19 @@ namespace UnityEngine
                 coroutines.Remove(c);
                 return;
             }
-            c.resumeAt = c.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds : float.NegativeInfinity;
+            c.realtime = c.routine.Current is WaitForSecondsRealtime;
+            c.resumeAt = c.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds
+                : c.routine.Current is WaitForSecondsRealtime real ? realTime + real.seconds : float.NegativeInfinity;
             c.lastFrame = frameCount;
         }
 
         static void StepCoroutines()
         {
             foreach (var c in coroutines.ToArray())
-                if (!c.stopped && c.lastFrame < frameCount && Time.time >= c.resumeAt) Advance(c);
+                if (!c.stopped && c.lastFrame < frameCount && (c.realtime ? realTime : Time.time) >= c.resumeAt) Advance(c);
         }
 
-        static void StopCoroutines(Behaviour owner)
+        internal static void StopCoroutines(Behaviour owner)
         {
             foreach (var c in coroutines.Where(c => ReferenceEquals(c.owner, owner)).ToArray())
             {

@@ -202,6 +202,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
     }
 
     public class YieldInstruction { }
@@ -212,13 +213,19 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal float resumeAt;
         internal int lastFrame;
-        internal bool stopped;
+        internal bool stopped, realtime;
     }
 
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) => this.seconds = seconds;
+    }
+
+    public sealed class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float seconds) => this.seconds = seconds;
     }
 
     public enum Space { World, Self }

@@ -163,6 +163,10 @@ public class RaceTests : Play
         Assert.NotNull(GameObject.Find("PausePanel"));
         Assert.Equal("Pause", mixer.currentSnapshot.name);
         Assert.True(Said("riprendi"));
+        Key(KeyCode.Tab);
+        Assert.True(Said("ricomincia"));
+        Key(KeyCode.Tab);
+        Assert.True(Said("menuprincipale"));
         Key(KeyCode.Escape);
         Assert.Equal(1, Time.timeScale);
         Assert.Null(GameObject.Find("PausePanel"));
