@@ -156,8 +156,8 @@ public static class Scenes
         var texts = new[] { "Accendi il sensore: parte la musica", "La gara sta per cominciare", "Mettiti in pole position e indossa le cuffie" }
             .Select((text, i) => Label("Step" + (i + 1), tutorialPanel.transform, text).gameObject.Inactive()).ToArray();
         var tmpIntro = tutorial.Add<TmpIntro>("introParent", tutorialPanel,
-            "as1", Sound("Step1Audio", tutorialPanel.transform, "tutorial_1", 2), "as2", Sound("Step2Audio", tutorialPanel.transform, "tutorial_2", 2),
-            "as3", Sound("Step3Audio", tutorialPanel.transform, "tutorial_3", 2), "txt1", texts[0], "txt2", texts[1], "txt3", texts[2],
+            "as1", Sound("Step1Audio", tutorialPanel.transform, "tutorial_passo_1", 2), "as2", Sound("Step2Audio", tutorialPanel.transform, "tutorial_passo_2", 2),
+            "as3", Sound("Step3Audio", tutorialPanel.transform, "tutorial_passo_3", 2), "txt1", texts[0], "txt2", texts[1], "txt3", texts[2],
             "useSkipOption", true, "objToActivateWhenSkip", settings.gameObject);
 
         Text LabelOf(AccessibleElement element) => element.GetComponentInChildren<Text>(true);

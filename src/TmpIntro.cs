@@ -92,9 +92,11 @@ public class TmpIntro : SceneObject
 
     /// <summary>
     /// Used both when the sequence ends and on skip, so objToActivateWhenSkip is always activated.
+    /// A skip also stops the running sequence, so the next CustomStart begins a fresh one.
     /// </summary>
     void Skip()
     {
+        StopAllCoroutines();
         objToActivateWhenSkip.SetActive(true);
         introParent.SetActive(false);
     }

@@ -213,12 +213,12 @@ public class MenuTests : Play
         Boot();
         Choose("IMPOSTAZIONI");
         Choose("TUTORIAL", 0.1f);
-        Assert.Equal("tutorial_1", Clips.Last());
+        Assert.Equal("tutorial_passo_1", Clips.Last());
         Assert.Equal("Accendi il sensore: parte la musica", Text("Step1"));
         Assert.Null(GameObject.Find("SettingsPanel"));
 
         Run(3);
-        Assert.Equal("tutorial_2", Clips.Last());
+        Assert.Equal("tutorial_passo_2", Clips.Last());
         Assert.Null(GameObject.Find("Step1"));
         Assert.NotNull(GameObject.Find("Step2"));
 
@@ -226,7 +226,29 @@ public class MenuTests : Play
         Assert.Null(GameObject.Find("TutorialPanel"));
         Assert.NotNull(GameObject.Find("SettingsPanel"));
         Run(4);
-        Assert.DoesNotContain("tutorial_3", Clips);
+        Assert.DoesNotContain("tutorial_passo_3", Clips);
+    }
+
+    [Fact]
+    public void TheTutorialSkippedAndOpenedAgainAtOnceShowsEachStepInItsTimeThenTheSettings()
+    {
+        Boot();
+        Choose("IMPOSTAZIONI");
+        Choose("TUTORIAL", 0.1f);
+        Key(KeyCode.X);
+        Choose("TUTORIAL", 0.1f);
+        Run(2.5f);
+        Assert.NotNull(GameObject.Find("Step1"));
+        Assert.Null(GameObject.Find("Step2"));
+        Run(0.5f);
+        Assert.NotNull(GameObject.Find("Step2"));
+        Run(5.5f);
+        Assert.NotNull(GameObject.Find("Step3"));
+        Assert.Null(GameObject.Find("SettingsPanel"));
+        Run(0.5f);
+        Assert.NotNull(GameObject.Find("SettingsPanel"));
+        Assert.Equal(new[] { "tutorial_passo_1", "tutorial_passo_1", "tutorial_passo_2", "tutorial_passo_3" },
+            Clips.Where(c => c.StartsWith("tutorial_passo")));
     }
 
     [Fact]
