@@ -200,16 +200,19 @@ namespace UnityEngine
                 coroutines.Remove(c);
                 return;
             }
-            c.realtime = c.routine.Current is WaitForSecondsRealtime;
-            c.resumeAt = c.routine.Current is WaitForSeconds wait ? Time.time + wait.seconds
-                : c.routine.Current is WaitForSecondsRealtime real ? realTime + real.seconds : float.NegativeInfinity;
+            c.resumeAt = c.routine.Current switch
+            {
+                WaitForSeconds wait => Time.time + wait.seconds,
+                WaitForSecondsRealtime wait => realTime + wait.seconds,
+                _ => float.NegativeInfinity
+            };
             c.lastFrame = frameCount;
         }
 
         static void StepCoroutines()
         {
             foreach (var c in coroutines.ToArray())
-                if (!c.stopped && c.lastFrame < frameCount && (c.realtime ? realTime : Time.time) >= c.resumeAt) Advance(c);
+                if (!c.stopped && c.lastFrame < frameCount && (c.routine.Current is WaitForSecondsRealtime ? realTime : Time.time) >= c.resumeAt) Advance(c);
         }
 
         internal static void StopCoroutines(Behaviour owner)

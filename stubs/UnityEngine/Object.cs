@@ -213,7 +213,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal float resumeAt;
         internal int lastFrame;
-        internal bool stopped, realtime;
+        internal bool stopped;
     }
 
     public sealed class WaitForSeconds : YieldInstruction
