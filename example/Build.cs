@@ -115,7 +115,7 @@ public static class Build
         var fields = new List<object>
         {
             "type", motorbike ? global::Vehicle.VehicleType.Motorbike : global::Vehicle.VehicleType.Car, "vehicleCost", cost,
-            "acceleration", 8, "maxSpeed", 30, "gears", gears,
+            "acceleration", 10, "maxSpeed", 30, "rotationAcceleration", 200, "gears", gears,
             "rotAccBySpeedEasy", AnimationCurve.Linear(0, 0.5f, 1, 1), "rotAccBySpeedHard", AnimationCurve.Linear(0, 0.3f, 1, 0.8f),
             "positionUpInternalCode", new[] { "guadagnato" }, "positionDownInternalCode", new[] { "perso" },
             "contestantsAdvParent", Node("ContestantsAdviser", root.transform).transform, "indicatorsParent", indicators,

@@ -86,9 +86,10 @@ public class AccessibleElement : SceneObject, ISelectHandler
 
     public void OnSelect(BaseEventData eventData)
     {
-        selected = true;
-        // Informs the menu before speaking.
+        // Informs the menu before speaking. The menu deselects its previous element, which may be
+        // this one, so the flag is set after.
         myAccessibleMenu.NewElementSelected(this);
+        selected = true;
         SpeakSomething(voiceWhenSelected, clipToOverrideWhenSelected);
     }
 

@@ -34,13 +34,13 @@ public class AccessibleMenu : SceneObject
     {
         get
         {
-            // Lazily falls back to the first child whose button is interactable and caches it, so
-            // a later change in interactability does not change the answer.
+            // Lazily falls back to the first active child whose button is interactable and caches
+            // it, so a later change in interactability does not change the answer.
             if (firstElementToSelect == null)
             {
                 foreach (var elem in myAccessibleElements)
                 {
-                    if (elem.ButtonToSelect.interactable)
+                    if (elem.gameObject.activeSelf && elem.ButtonToSelect.interactable)
                     {
                         return firstElementToSelect = elem;
                     }
@@ -89,8 +89,9 @@ public class AccessibleMenu : SceneObject
         base.Awake();
 
         // Child order fixes the cycling order, and myIndex must match the position in this array
-        // for GetNearestAccessibleElement to step correctly.
-        myAccessibleElements = GetComponentsInChildren<AccessibleElement>();
+        // for GetNearestAccessibleElement to step correctly. Inactive elements are included, as
+        // they may be activated later; stepping skips them while they are inactive.
+        myAccessibleElements = GetComponentsInChildren<AccessibleElement>(true);
 
         for (int i = 0; i < myAccessibleElements.Length; i++)
         {
@@ -134,6 +135,14 @@ public class AccessibleMenu : SceneObject
         FirstElementToSelect.ButtonToSelect.Select();
         StartCoroutine(reSelectCur());
     }
+
+    void OnEnable()
+    {
+        // Deactivation stops the re-selection: Start begins it the first time, this on each
+        // activation after that.
+        if (eventSystem != null)
+            StartCoroutine(reSelectCur());
+    }
     
     protected override void Update()
     {
@@ -148,6 +157,8 @@ public class AccessibleMenu : SceneObject
             if (Input.GetKeyDown(KeyCode.Backspace) || Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Joystick1Button1))
             {
                 ReturnToFatherAccessibleMenu();
+                // Now hidden, this menu leaves the selection to its father.
+                return;
             }
         }
         
@@ -241,8 +252,9 @@ public class AccessibleMenu : SceneObject
     }
 
     /// <summary>
-    /// Runs forever, once a second, re-asserting the current selection; each pass starts a new
-    /// coroutine and only stopping or destroying the object ends the chain.
+    /// Runs once a second while the menu is active, re-asserting the current selection; each pass
+    /// starts a new coroutine. Deactivating or destroying the object ends the chain, and OnEnable
+    /// begins it again.
     /// </summary>
     private System.Collections.IEnumerator reSelectCur()
     {

@@ -103,9 +103,9 @@ public class Motorbike : Vehicle
     private void UpdatePilotAnimatorSpeedParameters()
     {
         float speedPercentage = Mathf.Abs(currentSpeed / maxSpeed);
-        // Idle requires a speed from 0 up to 0.05, so reversing turns off every speed flag; a
-        // speed ratio of exactly 0.05 also sets none of them.
-        pilotAnimator.SetBool("IsIdle", currentSpeed >= 0.0f && currentSpeed < 0.05f);
+        // Idle requires a forward speed ratio below 0.05, the same ratio that Vel1 starts from, so
+        // reversing turns off every speed flag.
+        pilotAnimator.SetBool("IsIdle", currentSpeed >= 0.0f && speedPercentage < 0.05f);
         pilotAnimator.SetBool("IsVel1", (speedPercentage > 0.05) && (speedPercentage <= 0.35f));
         pilotAnimator.SetBool("IsVel2", speedPercentage > 0.35f);
         

@@ -188,7 +188,8 @@ public class RaceFinished : SceneObject
     /// </summary>
     private void PrintRaceRewards()
     {
-        raceRewards.SetActive(true);
+        // Stays hidden after a championship's last race, where its finished panel is shown.
+        raceRewards.SetActive(!championshipFinishedPanel.activeSelf && !gameFinishedPanel.activeSelf);
 
         positionText.text = "POSIZIONE D'ARRIVO: " + gameManager.getPlayer().Vehicle.curPosition + "°";
         creditsText.text = "CREDITI: " + gameManager.getPlayer().Vehicle.credits + "CR";

@@ -149,7 +149,9 @@ public class RaceManager : SceneObject {
             playerVehicle = playerVehTmp = SpawnNewVehicle(
                 SaveDataManager.GetNextRacePlayerVehicle(), getTrackManager().transform.position, getTrackManager().transform.rotation, null);
 
-            playerVehTmp.gameObject.AddComponent<Player>();
+            // Without a vehicle, PrepareVehiclesToRace logs the error and the race does not start.
+            if (playerVehTmp != null)
+                playerVehTmp.gameObject.AddComponent<Player>();
 
             // Spawn di tutti i veicoli avversari sulla strategia
             // (Vengono usati solo se c'è un assegnazione nel SaveDataManager, sennò viene ignorato)
@@ -199,9 +201,10 @@ public class RaceManager : SceneObject {
         else
             Debug.LogError($"Prefab veicolo da instanziare non valido");
 
-        // curVeh stays null when no prefab was found, so this line throws after the error is
+        // curVeh stays null when no prefab was found, and null is returned after the error is
         // logged.
-        curVeh.transform.parent = transform.parent; // (Per ora ce lo mettiamo fratello del RaceManager)
+        if (curVeh != null)
+            curVeh.transform.parent = transform.parent; // (Per ora ce lo mettiamo fratello del RaceManager)
 
         return curVeh;
     }

@@ -69,7 +69,7 @@ public static class SaveDataManager
     {
         Championship[] allChamps = Resources.LoadAll<Championship>("Championships");
         // The game counts as finished only when the number of completed entries equals the number
-        // of championship assets. A type added twice to the completed list would count twice.
+        // of championship assets. Each type is listed once (see AddCompletedChampionship).
         bool champsCompleted = GetCompletedChampionships().Count == allChamps.Length;
 
         // This both checks and saves the finished flag, so it can also clear it.
@@ -469,7 +469,9 @@ public static class SaveDataManager
     {
         List<Championship.ChampionshipType> curChampsCompleted = GetCompletedChampionships();
 
-        curChampsCompleted.Add(type);
+        // A championship completed again is listed once, so each type counts once toward the game.
+        if (!curChampsCompleted.Contains(type))
+            curChampsCompleted.Add(type);
 
         SetCompletedChampionships(curChampsCompleted);
     }

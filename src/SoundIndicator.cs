@@ -97,9 +97,10 @@ public class SoundIndicator : SceneObject
         myCollider = GetComponent<Collider>();
         if (myCollider == null)
         {
-            // Collider is abstract in Unity, so AddComponent cannot create one here; the object
-            // needs its own collider.
-            myCollider = gameObject.AddComponent<Collider>();
+            // Collider is abstract, so a box collider is added in its place, as a trigger for the
+            // trigger messages below.
+            myCollider = gameObject.AddComponent<BoxCollider>();
+            myCollider.isTrigger = true;
         }
 
         //Init

@@ -531,11 +531,11 @@ public class Vehicle : SceneObject
     }
     private void GenerateFriction()
     {
-        // The lerp factor is (1.05 - speed fraction) * frictionAcceleration * dt. With the default
-        // negative friction this factor is negative, and its size shrinks as speed rises, so
+        // Friction values are negative like the other decelerations, so the lerp factor takes their
+        // size: (1.05 - speed fraction) * -frictionAcceleration * dt. It shrinks as speed rises, so
         // friction is weakest near top speed.
-        currentSpeed = Mathf.Lerp(currentSpeed, 0, (1.05f - getSpeedPerc()) * frictionAcceleration * deltaT);
-        currentRotationSpeed = Mathf.Lerp(currentRotationSpeed, 0, rotationFrictionAcceleration * deltaT);
+        currentSpeed = Mathf.Lerp(currentSpeed, 0, (1.05f - getSpeedPerc()) * -frictionAcceleration * deltaT);
+        currentRotationSpeed = Mathf.Lerp(currentRotationSpeed, 0, -rotationFrictionAcceleration * deltaT);
     }
     /// <summary>
     /// Returns how far through the current gear band the car is, from 0 to 1. With a 90 km/h band
@@ -840,9 +840,9 @@ public class Vehicle : SceneObject
 
         float futurDirSigned = Vector3.SignedAngle(transform.forward, followerFutureDir, Vector3.up);
         float dirAngle_pb = Vector3.Angle(followerCurDir, followerFutureDir);
-        // Maps a turn angle to a speed fraction. 0° gives full speed and 45° gives 0.5. 90° gives
-        // 0, and sharper turns rise again because of the absolute value.
-        float percOfSpeedByAngle_pb = Mathf.Abs(1 - (dirAngle_pb / 90));
+        // Maps a turn angle to a speed fraction. 0° gives full speed and 45° gives 0.5. 90° and
+        // sharper turns give 0.
+        float percOfSpeedByAngle_pb = Mathf.Clamp01(1 - (dirAngle_pb / 90));
 
         //DETERMINE STEER DIRECTION (ONLY IF AI)
         if (!isControlledByPlayer && dirAngle_pb / 90 > 0.1f)

@@ -149,6 +149,13 @@ public class VehicleSelector : SceneObject
     {
         curVehicleIndex = vehicleIndex;
         PoseVehicleToShowPoint();
+
+        // As in SwitchVehicle, an owned vehicle becomes selected and an unowned one enables buying.
+        if (SaveDataManager.GetPlayerOwnedVehicles(vehicleSelection.vehicleType).Contains(vehicleSelection.vehicles[curVehicleIndex].vehiclePrefab.name))
+        {
+            SelectCurrentVehicle();
+        }
+        else buyButton.interactable = true;
     }
 
     /// <summary>

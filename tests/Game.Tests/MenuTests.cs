@@ -127,6 +127,15 @@ public class MenuTests : Play
         Find<GameManager>().blindMode = false;
         Key(KeyCode.DownArrow);
         Assert.Equal("CARRIERA", menu.curElemSelected.name);
+
+        var carChampionship = Get<AccessibleElement>(Find<MainMenu>(), "carchampButton");
+        carChampionship.gameObject.SetActive(false);
+        Choose("CARRIERA");
+        Choose("CAMPIONATI");
+        carChampionship.gameObject.SetActive(true);
+        Key(KeyCode.Tab);
+        Key(KeyCode.Tab);
+        Assert.Equal(carChampionship, carChampionship.GetComponentInParent<AccessibleMenu>().curElemSelected);
     }
 
     [Fact]

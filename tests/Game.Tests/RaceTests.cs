@@ -77,8 +77,12 @@ public class RaceTests : Play
         Assert.Contains("sgommata", Clips);
         EngineHost.Release(KeyCode.RightArrow);
         EngineHost.Release(KeyCode.UpArrow);
+        float speed = player.CurrentSpeed, turn = Get<float>(player, "currentRotationSpeed");
+        Run(0.5f);
+        Assert.True(player.CurrentSpeed < speed - 0.5f);
+        Assert.True(Mathf.Abs(Get<float>(player, "currentRotationSpeed")) < Mathf.Abs(turn) / 2);
         EngineHost.Hold(KeyCode.DownArrow);
-        float speed = player.CurrentSpeed;
+        speed = player.CurrentSpeed;
         Run(0.5f);
         Assert.True(player.CurrentSpeed < speed - 1);
         Assert.Contains("frenata", Clips);
@@ -89,6 +93,9 @@ public class RaceTests : Play
     {
         var race = Race("Bike/BikeHarborRace", "DucatiPanigale1198", true);
         var pilot = race.playerVehicle.GetComponentInChildren<Animator>();
+        Key(KeyCode.UpArrow, 0.1f);
+        Assert.True(race.playerVehicle.CurrentSpeed > 0.05f);
+        Assert.True(pilot.GetBool("IsIdle"));
         EngineHost.Hold(KeyCode.UpArrow);
         Run(2);
         Assert.True(pilot.GetBool("IsVel1") || pilot.GetBool("IsVel2"));
@@ -195,7 +202,7 @@ public class RaceTests : Play
         gameManager.currentDifficult = GameManager.Difficult.Hard;
         Run(0.1f);
         Assert.All(race.allVehicles, v => Assert.Equal(24, Get<float>(v, "maxSpeed")));
-        Assert.Equal(8, Get<float>(race.playerVehicle, "acceleration"), 3);
+        Assert.Equal(10, Get<float>(race.playerVehicle, "acceleration"), 3);
         gameManager.ToggleDifficult(false, GameManager.Difficult.SuperEasy);
         Run(0.1f);
         Assert.Equal(30, Get<float>(race.playerVehicle, "maxSpeed"));

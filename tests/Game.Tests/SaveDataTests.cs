@@ -89,6 +89,7 @@ public class SaveDataTests : Play
     {
         SaveDataManager.SetFirstOpen();
         SaveDataManager.AddCompletedChampionship(Bike);
+        SaveDataManager.AddCompletedChampionship(Bike);
         Assert.False(SaveDataManager.CheckGameFinished());
         SaveDataManager.AddCompletedChampionship(Car);
         Assert.Equal(new[] { Bike, Car }, SaveDataManager.GetCompletedChampionships());

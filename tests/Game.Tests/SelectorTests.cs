@@ -26,6 +26,9 @@ public class SelectorTests : Play
         Assert.Null(GameObject.Find("NissanGTR(Clone)"));
         Assert.NotNull(GameObject.Find("Saetta(Clone)"));
         Assert.True(Element("COMPRA").ButtonToSelect.interactable);
+        Find<VehicleSelector>().ShowNewVehicle(0);
+        Assert.False(Element("COMPRA").ButtonToSelect.interactable);
+        Find<VehicleSelector>().ShowNewVehicle(1);
         Choose("COMPRA");
         Assert.Equal(20000, SaveDataManager.GetPlayerCredits());
         Assert.Equal("NissanGTRSaetta", SaveDataManager.GetPlayerOwnedVehicles(Vehicle.VehicleType.Car));
