@@ -271,10 +271,10 @@ public class Notificator : SceneObject
         AudioClip clipToSpeak = null;
 
         //Setto text
-        VoiceElement voicelElement = gameManager.VoiceElementsContainer.GetVoiceElementFromInternalCode(internalCode);
-        if (voicelElement != null)
+        VoiceElement voiceElement = gameManager.VoiceElementsContainer.GetVoiceElementFromInternalCode(internalCode);
+        if (voiceElement != null)
         {
-            text = voicelElement.text_ITA;
+            text = voiceElement.text_ITA;
         }
         else
         {
@@ -291,9 +291,9 @@ public class Notificator : SceneObject
         if (getClipFromVoiceContenitor)
         {
             //prendo info da contenitore
-            if (voicelElement != null)
+            if (voiceElement != null)
             {
-                clipToSpeak = voicelElement.clip_ITA;
+                clipToSpeak = voiceElement.clip_ITA;
             }
             else
             {
@@ -375,10 +375,10 @@ public class Notificator : SceneObject
         if (getClipFromVoiceContenitor)
         {
             //prendo info da contenitore
-            VoiceElement voicelElement = gameManager.VoiceElementsContainer.GetVoiceElementFromInternalCode(random_internalCode);
-            if (voicelElement != null)
+            VoiceElement voiceElement = gameManager.VoiceElementsContainer.GetVoiceElementFromInternalCode(random_internalCode);
+            if (voiceElement != null)
             {
-                clipToSpeak = voicelElement.clip_ITA;
+                clipToSpeak = voiceElement.clip_ITA;
             }
             else
             {
