@@ -218,16 +218,16 @@ public static class SaveDataManager
         SetPlayerOwnedVehicles(Vehicle.VehicleType.Motorbike, "");
 
         // Si prendono i prefab delle VehicleSelections in modo da usarle come "Unique Name" visto che sono stringhe identificative
-        VehicleSelection privAviableCars = Resources.Load<VehicleSelection>("VehicleSelections/CarSelection");
-        VehicleSelection privAviableBikes = Resources.Load<VehicleSelection>("VehicleSelections/BikeSelection");
+        VehicleSelection carSelection = Resources.Load<VehicleSelection>("VehicleSelections/CarSelection");
+        VehicleSelection bikeSelection = Resources.Load<VehicleSelection>("VehicleSelections/BikeSelection");
 
         // CARS
-        foreach (VehicleData vd in privAviableCars.vehicles)
-            AddPlayerOwnedVehicle(privAviableCars.vehicleType, vd.vehiclePrefab.name);
+        foreach (VehicleData vd in carSelection.vehicles)
+            AddPlayerOwnedVehicle(carSelection.vehicleType, vd.vehiclePrefab.name);
 
         // BIKES
-        foreach (VehicleData vd in privAviableBikes.vehicles)
-            AddPlayerOwnedVehicle(privAviableBikes.vehicleType, vd.vehiclePrefab.name);
+        foreach (VehicleData vd in bikeSelection.vehicles)
+            AddPlayerOwnedVehicle(bikeSelection.vehicleType, vd.vehiclePrefab.name);
 
         // Veicoli di partenza del giocatore
         SetPlayerSelectedVehicle(Vehicle.VehicleType.Car, "NissanGTR");
@@ -452,13 +452,13 @@ public static class SaveDataManager
         List<Championship.ChampionshipType> champsCompleted = new List<Championship.ChampionshipType>();
 
         if (PlayerPrefs.GetString("CompletedChampionships") != "")
-            foreach (string RaceType in PlayerPrefs.GetString("CompletedChampionships").Split('_'))
-                if(RaceType != "")
+            foreach (string championshipType in PlayerPrefs.GetString("CompletedChampionships").Split('_'))
+                if(championshipType != "")
                 {
-                    Debug.Log(RaceType);
+                    Debug.Log(championshipType);
                     // Each saved type name must match an asset in Resources/Championships, because
                     // the type is read from the loaded asset rather than parsed from the text.
-                    champsCompleted.Add(Resources.Load<Championship>("Championships/" + RaceType).type);
+                    champsCompleted.Add(Resources.Load<Championship>("Championships/" + championshipType).type);
                 }
 
         return champsCompleted;
@@ -549,13 +549,13 @@ public static class SaveDataManager
     {
         // The position is 1 plus the number of rivals with strictly more points. Ties favour the
         // player, so two rivals on equal points with the player give position 1.
-        int PlayerInposition = 1; // Il giocatore parte sempre in prima posizione prima di fare comparazioni
+        int playerPosition = 1; // Il giocatore parte sempre in prima posizione prima di fare comparazioni
 
         for (int i = 0; i < champ.contestants.Length; i++)
             if (GetContestantChampionshipPoints(champ.contestants[i].name) > GetPlayerChampionshipPoints(champ.type))
-                PlayerInposition++;
+                playerPosition++;
 
-        return PlayerInposition;
+        return playerPosition;
     }
 
     /* Setta i punti campionato del concorrente. */
@@ -579,14 +579,14 @@ public static class SaveDataManager
     /* Prende la posizione del concorrente relativa al campionato passato */
     public static int GetContestantChampionshipPosition(string contestantName, Championship champ)
     {
-        int ContestantInPosition = 1; // Il concorrente parte sempre in prima posizione prima di fare comparazioni
+        int contestantPosition = 1; // Il concorrente parte sempre in prima posizione prima di fare comparazioni
 
         for (int i = 0; i < champ.contestants.Length; i++)
             if (champ.contestants[i].name != contestantName &&
                 GetContestantChampionshipPoints(champ.contestants[i].name) > GetContestantChampionshipPoints(contestantName))
-                ContestantInPosition++;
+                contestantPosition++;
 
-        return ContestantInPosition;
+        return contestantPosition;
     }
 
     /* Resetta le informazioni relative ai campionati */
