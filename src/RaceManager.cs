@@ -124,17 +124,15 @@ public class RaceManager : SceneObject {
     /* Gestisce la creazione dei veicoli dei partecipanti alla gara. */
     public void VehiclesInitialization()
     {
-        Vehicle playerVehTmp;
-
         /* Se c'è l'override (per test o casi particolari)
          * Usa dati dall'inspector */
         if(overrideVehiclesSpawn)
         {
             // Giocatore
-            playerVehicle = playerVehTmp = SpawnNewVehicle(
+            playerVehicle = SpawnNewVehicle(
                 "", getTrackManager().transform.position, getTrackManager().transform.rotation, playerVehiclePrefab);
 
-            playerVehTmp.gameObject.AddComponent<Player>();
+            playerVehicle.gameObject.AddComponent<Player>();
 
             // Spawn di tutti i veicoli avversari sulla strategia
             foreach (Vehicle enemyVehPrefab in enemyVehiclesPrefabs)
@@ -146,12 +144,12 @@ public class RaceManager : SceneObject {
         else
         {
             // Spawn Del Giocatore
-            playerVehicle = playerVehTmp = SpawnNewVehicle(
+            playerVehicle = SpawnNewVehicle(
                 SaveDataManager.GetNextRacePlayerVehicle(), getTrackManager().transform.position, getTrackManager().transform.rotation, null);
 
             // Without a vehicle, PrepareVehiclesToRace logs the error and the race does not start.
-            if (playerVehTmp != null)
-                playerVehTmp.gameObject.AddComponent<Player>();
+            if (playerVehicle != null)
+                playerVehicle.gameObject.AddComponent<Player>();
 
             // Spawn di tutti i veicoli avversari sulla strategia
             // (Vengono usati solo se c'è un assegnazione nel SaveDataManager, sennò viene ignorato)
