@@ -30,7 +30,7 @@ public class Motorbike : Vehicle
 
         //Create a transform that will represent the correct inclination
         inclinationTransform = new GameObject(this.name + " inclinationTransform").transform;
-        inclinationTransform.transform.parent = this.transform;
+        inclinationTransform.parent = this.transform;
         inclinationTransform.position = bikePivot.position;
 
         if(pilotAnimator == null)

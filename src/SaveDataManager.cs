@@ -609,7 +609,7 @@ public static class SaveDataManager
     public static float Round(float value, int digits)
     {
         // Rounds to a given number of decimals. For example, Round(12.34567, 3) gives 12.346.
-        float mult = Mathf.Pow(10f, (float)digits);
+        float mult = Mathf.Pow(10f, digits);
         return Mathf.Round(value * mult) / mult;
     }
     #endregion

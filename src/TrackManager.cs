@@ -253,7 +253,7 @@ public class TrackManager : SceneObject
 		// Points 1000 units ahead of t1 and 1000 behind t2, along their forward axes.
 		v1 = t1.transform.position + t1.transform.forward * 1000;
 		v2 = t2.transform.position + t2.transform.forward * (-1000);
-		intersectionVector = (Vector3)getIntersectionBtw2Vectors2D(v1, v2);
+		intersectionVector = getIntersectionBtw2Vectors2D(v1, v2);
 
 		t2dir = t2.transform.position - t1.transform.position;
 		midPoint = t1.transform.position + t2dir / 2;

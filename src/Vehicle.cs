@@ -664,7 +664,7 @@ public class Vehicle : SceneObject
             {
                 (isRight == 0 ? TBAIv2_rightPoints : TBAIv2_leftPoints)[i] = new GameObject(name + " TBAIv2 point " + i.ToString()).transform;
                 (isRight == 0 ? TBAIv2_rightPoints : TBAIv2_leftPoints)[i].parent = isRight == 0 ? TBAIv2_rightAudio.transform : TBAIv2_leftAudio.transform;
-                float xRange = (TBAIv2_range.x + (TBAIv2_range.y - TBAIv2_range.x) * ((float)i / (float)TBAIv2_pointsNumber)) * (isRight == 0 ? 1f : -1f);
+                float xRange = (TBAIv2_range.x + (TBAIv2_range.y - TBAIv2_range.x) * ((float)i / TBAIv2_pointsNumber)) * (isRight == 0 ? 1f : -1f);
                 (isRight == 0 ? TBAIv2_rightPoints : TBAIv2_leftPoints)[i].position = new Vector3(transform.position.x + xRange, transform.position.y, transform.position.z);
             }
         }
@@ -701,7 +701,7 @@ public class Vehicle : SceneObject
                 curPoint_direction = (curPoint.position - curPoint_referencedPos).normalized;
 
                 //set audio volume by distance
-                float surfRange = 1-((float)i / (float)TBAIv2_pointsNumber);
+                float surfRange = 1-((float)i / TBAIv2_pointsNumber);
                 TBAIv2_rightAudio.volume = surfRange;
                 TBAIv2_leftAudio.volume = surfRange;
 
